@@ -9,8 +9,8 @@ using Random = UnityEngine.Random;
 
 public class BallManager : MonoBehaviour
 {
-    private const string urlKeys = "http://files.example/files/ballsAppKeys.txt";
-    private const string flickrTag = "nature";
+    public const string urlKeys = "http://files.example/files/ballsAppKeys.txt";
+    public const string flickrTag = "nature";
  
     private const int maxBallDepth = 5;
 

@@ -8,7 +8,7 @@ using Xunit;
 // The scene as the example builds it, played through the example's commands.
 public class GameTests
 {
-    protected readonly StringWriter log = new StringWriter();
+    readonly StringWriter log = new StringWriter();
 
     public GameTests()
     {
