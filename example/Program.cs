@@ -98,8 +98,10 @@ public static class Game
                 PlayerLoop.Frame();
                 break;
             case "escape":
+                // A key press lasts a few frames.
                 Input.PressKey(KeyCode.Escape);
-                PlayerLoop.Frame();
+                for (var frame = 0; frame < 3; frame++)
+                    PlayerLoop.Frame();
                 break;
             case "wait":
                 for (var frame = 0; frame < n[0] / Time.deltaTime; frame++)
