@@ -129,7 +129,7 @@ public class GameTests
     [Fact]
     public void TheBallPrefabSplitsCountsSmallBallsAndShowsAfterThreeSeconds()
     {
-        var ball = (GameObject)UnityEngine.Object.Instantiate(BallManager.Instance.ballPrefab, new Vector3(0, 0), Quaternion.identity);
+        var ball = (GameObject)UnityEngine.Object.Instantiate(BallManager.Instance.ballPrefab, new Vector3(0, 0), new Quaternion());
         ball.SetActive(true);
         var animator = ball.GetComponent<Animator>();
 
