@@ -591,9 +591,9 @@ public class BallManager : MonoBehaviour
             // never does.
             if (ballsMeshP.DepthLevel < 4)
             {
-                // The radius shrinks before each layer, so layer 0 gets 8*0.65 = 5.2 and layer 1
-                // gets 3.38, matching the halving ball size.
-                boomRadius *= 0.65f;
+                // The radius shrinks with depth, so layer 0 gets 8*0.65 = 5.2 and layer 1 gets
+                // 3.38, matching the halving ball size.
+                boomRadius = boomSize * Mathf.Pow(0.65f, ballsMeshP.DepthLevel + 1);
 
                 ballsMeshP.Boom(pos,boomRadius);
 
@@ -624,9 +624,9 @@ public class BallManager : MonoBehaviour
 
         var pointToScreen = Camera.main.WorldToScreenPoint(position);
 
-        // The sample window is clamped to stay on the texture, assuming bg was rescaled to at
-        // least the screen area covered by balls.
-        pointToScreen.x = Mathf.Clamp(pointToScreen.x, size, Screen.width - size);
+        // The sample window is clamped to stay on the screen and on the rescaled texture, which
+        // is narrower than the screen area covered by balls on screens wider than about 2:1.
+        pointToScreen.x = Mathf.Clamp(pointToScreen.x, size, Mathf.Min(Screen.width - size, bg.width));
         pointToScreen.y = Mathf.Clamp(pointToScreen.y, size, Screen.height - size);
 
 
@@ -829,6 +829,8 @@ public class BallManager : MonoBehaviour
 
 	            gameProgress = false;
 
+	            StopAllCoroutines();
+
 	            SetBg(bgFon.texture, 1);
 
 	            MenuManager.Instance.menuTextBomb.text = BombCount.ToString();
@@ -939,7 +941,7 @@ class BallsMesh {
 
                 // The sample size is the screen height of one cell at this depth: 3 rows on a
                 // 1080-pixel screen gives 1080/3*0.9 = 324 pixels.
-                var color = BallManager.Instance.GetColor(new Vector3(x * Size + Size / 2 + Offset.x, y * Size - Size / 2 + Offset.y), (Screen.height / RowCount * 0.9f));
+                var color = BallManager.Instance.GetColor(new Vector3(x * Size + Size / 2 + Offset.x, y * Size + Size / 2 + Offset.y), (Screen.height / RowCount * 0.9f));
 
                 Colors.AddRange(new[] { color, color, color, color });
 
@@ -1018,12 +1020,12 @@ class BallsMesh {
         worldPosition.x -= Offset.x;
         worldPosition.y -= Offset.y;
 
-        var y = (int)(worldPosition.y / Size);
-        var x = (int)(worldPosition.x / Size);
+        var y = Mathf.FloorToInt(worldPosition.y / Size);
+        var x = Mathf.FloorToInt(worldPosition.x / Size);
 
         // Row-major cell index: with 5 columns, world point (2.3*Size, 1.7*Size) gives x=2, y=1
-        // and cell 1*5+2 = 7.
-        var targetBall = y * ColumnCount + x;
+        // and cell 1*5+2 = 7. A column outside the grid gives -1, so it can't wrap to another row.
+        var targetBall = x < 0 || x >= ColumnCount ? -1 : y * ColumnCount + x;
 
         //вычисляем индекс цвета 
         var targetColor = (targetBall - Balls.Take(targetBall).Count(b => !b)) * 4;
@@ -1095,9 +1097,8 @@ class BallsMesh {
 
 
 
-            // Same centre formula that UpdateMesh uses for colour sampling, with y shifted down by
-            // half a cell.
-            var sss = new Vector2(x * Size + Size / 2 + Offset.x, y * Size - Size / 2 + Offset.y);
+            // Same centre formula that UpdateMesh uses for colour sampling: the middle of the cell.
+            var sss = new Vector2(x * Size + Size / 2 + Offset.x, y * Size + Size / 2 + Offset.y);
 
 
 

@@ -48,6 +48,9 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => Math.Min(Math.Max(value, min), max);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
         public static int RoundToInt(float value) => (int)Math.Round(value);
+        public static int FloorToInt(float value) => (int)Math.Floor(value);
+        public static float Min(float a, float b) => Math.Min(a, b);
+        public static float Pow(float value, float power) => (float)Math.Pow(value, power);
     }
 
     public static class Random
@@ -66,7 +69,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width => 1280;
+        // The host may set the width, as a device with another screen would have.
+        public static int width { get; set; } = 1280;
         public static int height => 720;
     }
 

@@ -157,6 +157,8 @@ namespace UnityEngine
             return coroutine;
         }
 
+        public void StopAllCoroutines() => PlayerLoop.coroutines.RemoveAll(c => c.owner == this);
+
         // Calls a message such as Update; an exception is logged and the game goes on, as in Unity.
         internal void Call(string message)
         {

@@ -29,6 +29,18 @@ public class GameTests
 
         Assert.Contains("start game", log.ToString());
         Assert.StartsWith("text=\"\" bombs=5 balls=15,60,240,960,3840 bg=black menu=no", status);
+
+        // On a screen wider than 2:1 the right-hand balls lie beyond the rescaled photo.
+        Game.Do("escape");
+        Screen.width = 1600;
+        try
+        {
+            Assert.StartsWith("text=\"\" bombs=5 balls=15,60,240,960,3840 bg=black", StartRound());
+        }
+        finally
+        {
+            Screen.width = 1280;
+        }
     }
 
     static int[] Balls(string status) =>
@@ -67,8 +79,8 @@ public class GameTests
         StartRound();
 
         Assert.Contains("bombs=5 balls=15,60,240,960,3840 ", Game.Do("drag 60 660 80 650"));
-        Assert.Contains("bombs=4 balls=6,35,204,896,3840 ", Game.Do("drag 60 660 400 216"));
-        Assert.Contains("bombs=3 balls=10,168,832,3840 ", Game.Do("drag 60 660 880 216"));
+        Assert.Contains("bombs=4 balls=6,40,204,896,3840 ", Game.Do("drag 60 660 400 216"));
+        Assert.Contains("bombs=3 balls=20,168,832,3840 ", Game.Do("drag 60 660 880 216"));
     }
 
     [Fact]

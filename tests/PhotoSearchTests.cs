@@ -61,6 +61,19 @@ public class PhotoSearchTests : IDisposable
     }
 
     [Fact]
+    public void EscapeDuringTheDownloadBuildsNoRoundOverTheMenu()
+    {
+        Serve(Path.Combine(root, "tests", "data"));
+        Game.Do("start");
+        while (ImageGetter.Instance.urlImages.Count > 0)
+            PlayerLoop.Frame();
+
+        Game.Do("escape");
+
+        Assert.EndsWith("balls= bg=menu menu=yes shop=no", Game.Do("wait 1"));
+    }
+
+    [Fact]
     public void AWrongKeyLeavesTheListEmpty()
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
