@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
@@ -279,10 +278,8 @@ public class BallManager : MonoBehaviour
 
                 var columns = 5;
 
-                // size and heightAllBalls here only feed the texture rescale; CreateStartBalls
-                // recomputes the layout itself.
-                var size = Camera.main.orthographicSize*2/rows*0.8f;
-
+                // heightAllBalls here only feeds the texture rescale; CreateStartBalls recomputes
+                // the layout itself.
 
                 wightAllBalls = Screen.height / rows *0.9f * columns;
                float heightAllBalls = Screen.height / rows * 0.9f * rows;
@@ -580,8 +577,6 @@ public class BallManager : MonoBehaviour
 
         const float boomSize = 8;
 
-       var boomRadius = boomSize;
-
         // Emptied meshes are collected first and removed after the loop, because removing from
         // ballsMesh while iterating it would throw.
         var ballsMeshRemove = new List<BallsMesh>();
@@ -593,7 +588,7 @@ public class BallManager : MonoBehaviour
             {
                 // The radius shrinks with depth, so layer 0 gets 8*0.65 = 5.2 and layer 1 gets
                 // 3.38, matching the halving ball size.
-                boomRadius = boomSize * Mathf.Pow(0.65f, ballsMeshP.DepthLevel + 1);
+                var boomRadius = boomSize * Mathf.Pow(0.65f, ballsMeshP.DepthLevel + 1);
 
                 ballsMeshP.Boom(pos,boomRadius);
 
@@ -630,13 +625,11 @@ public class BallManager : MonoBehaviour
         pointToScreen.y = Mathf.Clamp(pointToScreen.y, size, Screen.height - size);
 
 
-        var halfsize = size;
-
         // The block starts size pixels below and left of the point and is size by size, so it lies
         // beside the point rather than centred on it.
         var colors =
-            bg.GetPixels((int)pointToScreen.x - (int)halfsize,
-                (int)pointToScreen.y - (int)halfsize, (int)halfsize, (int)halfsize);
+            bg.GetPixels((int)pointToScreen.x - (int)size,
+                (int)pointToScreen.y - (int)size, (int)size, (int)size);
 
 
         var r = 0f;
@@ -655,10 +648,7 @@ public class BallManager : MonoBehaviour
 
 
 
-        var k = new Color(r / colors.Length, g / colors.Length, b / colors.Length);
-
-
-        return k;
+        return new Color(r / colors.Length, g / colors.Length, b / colors.Length);
     }
 
 
@@ -976,8 +966,6 @@ class BallsMesh {
 
 
         }
-
-        StringBuilder s1 = new StringBuilder();
 
         MeshFilter mf = GameObject.GetComponent<MeshFilter>();
         MeshRenderer r = GameObject.GetComponent<MeshRenderer>();
