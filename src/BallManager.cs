@@ -149,7 +149,7 @@ public class BallManager : MonoBehaviour
         DoneGame,
     }
 
-    public UnityEngine.UI.Button[] buttons; 
+    public Button[] buttons; 
     public void StartGameButton()
     {
 
@@ -426,7 +426,7 @@ public class BallManager : MonoBehaviour
 
         // Five layers are stacked and each doubles the grid and halves the cell, so depth 4 is
         // 48x80 cells, each 1/16 the size of depth 0.
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < maxBallDepth; i++)
         {
 
             AddNewMesh(i, offset, Enumerable.Repeat(true, rows * columns).ToArray(), size, columns, rows);
