@@ -78,10 +78,10 @@ public class BallManager : MonoBehaviour
 
 
         bomb = Resources.Load("Textures/bomb", typeof(Texture2D)) as Texture2D;
-        var width = Screen.height * 0.01f;
-        var height = Screen.height*0.15f;
+        var margin = Screen.height * 0.01f;
+        var size = Screen.height*0.15f;
 
-        boomBaseRect = new Rect(width*2, width, height, height);
+        boomBaseRect = new Rect(margin*2, margin, size, size);
         boomRect = boomBaseRect;
 
     }
@@ -122,13 +122,13 @@ public class BallManager : MonoBehaviour
     public int smallBalCount;
 
 
-    private float startGame;
+    private float gameStartTime;
 
     public bool EndGame
     {
         // Both limits and the 20-second minimum must hold at once before the round counts as
         // nearly finished.
-        get { return Instance.smallBalCount <= 150 && Instance.transform.childCount <= 200 && Time.time - startGame > 20 ; }
+        get { return Instance.smallBalCount <= 150 && Instance.transform.childCount <= 200 && Time.time - gameStartTime > 20 ; }
     }
 
     public bool AdsShow
@@ -248,7 +248,7 @@ public class BallManager : MonoBehaviour
 
                 Debug.Log("start game");
 
-                startGame = Time.time;
+                gameStartTime = Time.time;
 
                 smallBalCount = 0;
 
@@ -281,9 +281,9 @@ public class BallManager : MonoBehaviour
                 // heightAllBalls here only feeds the texture rescale; CreateStartBalls recomputes
                 // the layout itself.
 
-                wightAllBalls = Screen.height / rows *0.9f * columns;
+                widthAllBalls = Screen.height / rows *0.9f * columns;
                float heightAllBalls = Screen.height / rows * 0.9f * rows;
-                var deltaW = wightAllBalls / bg.width;
+                var deltaW = widthAllBalls / bg.width;
                 var deltaH = heightAllBalls / bg.height;
 
                 // The photo is scaled to the ball area's pixel size (10% wider), so GetColor can
@@ -405,18 +405,18 @@ public class BallManager : MonoBehaviour
         var size = Camera.main.orthographicSize * 2 / rows * 0.8f;
 
 
-        wightAllBalls = Screen.height / rows * 0.9f * columns;
+        widthAllBalls = Screen.height / rows * 0.9f * columns;
 
-        if (wightAllBalls > Screen.width * 0.95f)
+        if (widthAllBalls > Screen.width * 0.95f)
         {
 
             // When the grid is wider than 95% of the screen, ball size and grid width shrink by
             // the same fraction. Grid 2000 on a 1600 screen gives delta = |1 - 1.25*1.05| ≈ 0.31.
-            var delta = Mathf.Abs(1f - wightAllBalls / Screen.width * 1.05f);
+            var delta = Mathf.Abs(1f - widthAllBalls / Screen.width * 1.05f);
 
             size -= size * delta;
 
-            wightAllBalls -= wightAllBalls * delta;
+            widthAllBalls -= widthAllBalls * delta;
         }
 
 
@@ -483,7 +483,7 @@ public class BallManager : MonoBehaviour
 
 
         // Taps in the side margins outside the ball area are ignored.
-        var widthBorders = (Screen.width - wightAllBalls);
+        var widthBorders = (Screen.width - widthAllBalls);
 
         if (pos.x < widthBorders / 2 || pos.x > Screen.width - widthBorders / 2)
         {
@@ -495,15 +495,15 @@ public class BallManager : MonoBehaviour
 
         // Layers are checked coarsest first and only the first hit is removed, so a tap clears one
         // ball from the topmost layer that has one there.
-        foreach (var ballsMeshP in ballsMesh)
+        foreach (var mesh in ballsMesh)
         {
-            if (ballsMeshP.DepthLevel < 4 && ballsMeshP.DeleteBall(pos))
+            if (mesh.DepthLevel < 4 && mesh.DeleteBall(pos))
             {
 
-                if (ballsMeshP.Vertices.Count == 0)
+                if (mesh.Vertices.Count == 0)
                 {
-                    Destroy(ballsMeshP.GameObject);
-                    ballsMesh.Remove(ballsMeshP);
+                    Destroy(mesh.GameObject);
+                    ballsMesh.Remove(mesh);
                 }
 
                 return;
@@ -513,7 +513,7 @@ public class BallManager : MonoBehaviour
 
     private List<BallsMesh> ballsMesh;
 
-    private float wightAllBalls;
+    private float widthAllBalls;
 
     void AddNewMesh(int depth, Vector2 offset, bool[] balls, float size, int columnCount, int rowCount)
     {
@@ -580,22 +580,22 @@ public class BallManager : MonoBehaviour
         // Emptied meshes are collected first and removed after the loop, because removing from
         // ballsMesh while iterating it would throw.
         var ballsMeshRemove = new List<BallsMesh>();
-         foreach (var ballsMeshP in this.ballsMesh)
+         foreach (var mesh in this.ballsMesh)
         {
             // Only the four coarsest layers react to taps and bombs; the finest layer (depth 4)
             // never does.
-            if (ballsMeshP.DepthLevel < 4)
+            if (mesh.DepthLevel < 4)
             {
                 // The radius shrinks with depth, so layer 0 gets 8*0.65 = 5.2 and layer 1 gets
                 // 3.38, matching the halving ball size.
-                var boomRadius = boomSize * Mathf.Pow(0.65f, ballsMeshP.DepthLevel + 1);
+                var boomRadius = boomSize * Mathf.Pow(0.65f, mesh.DepthLevel + 1);
 
-                ballsMeshP.Boom(pos,boomRadius);
+                mesh.Boom(pos,boomRadius);
 
 
-                if (ballsMeshP.Vertices.Count == 0)
+                if (mesh.Vertices.Count == 0)
                 {
-                    ballsMeshRemove.Add(ballsMeshP);
+                    ballsMeshRemove.Add(mesh);
                 }
             }
         }
@@ -904,10 +904,10 @@ class BallsMesh {
         UpdateMesh();
     }
 
-    public void UpdateMesh(bool updateVerices = true)
+    public void UpdateMesh(bool updateVertices = true)
     {
 
-        if (updateVerices)
+        if (updateVertices)
         {
 
             Vertices.Clear();
@@ -1086,13 +1086,13 @@ class BallsMesh {
 
 
             // Same centre formula that UpdateMesh uses for colour sampling: the middle of the cell.
-            var sss = new Vector2(x * Size + Size / 2 + Offset.x, y * Size + Size / 2 + Offset.y);
+            var ballCenter = new Vector2(x * Size + Size / 2 + Offset.x, y * Size + Size / 2 + Offset.y);
 
 
 
             // The hit test is a square of half-width distance around each ball centre, not a
             // circle.
-            if (Math.Abs(worldPosition.x - sss.x) <= distance && Math.Abs(worldPosition.y - sss.y) <= distance)
+            if (Math.Abs(worldPosition.x - ballCenter.x) <= distance && Math.Abs(worldPosition.y - ballCenter.y) <= distance)
             {
 
                 var targetBall = y * ColumnCount + x;
