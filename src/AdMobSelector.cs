@@ -58,7 +58,7 @@ public class AdMobSelector
         AdMobAndroid.hideBanner(false);
     }
 
-    public void ShowInterstital()
+    public void ShowInterstitial()
     {
 
         // Displaying only when ready makes a call before loading has finished do nothing instead
@@ -75,7 +75,7 @@ public class AdMobSelector
     }
 
 
-    public bool isAvaliable()
+    public bool isAvailable()
     {
         // BallManager reads this first and falls back to AdColony only when no interstitial is
         // ready.

@@ -668,9 +668,9 @@ public class BallManager : MonoBehaviour
     {
         Debug.Log("show ad");
 
-        if (AdMobSelector.Instance.isAvaliable())
+        if (AdMobSelector.Instance.isAvailable())
         {
-            AdMobSelector.Instance.ShowInterstital();
+            AdMobSelector.Instance.ShowInterstitial();
         } else if (AdColony.IsVideoAvailable("YOUR_ADCOLONY_ZONE_ID"))
         {
             AdColony.ShowVideoAd("YOUR_ADCOLONY_ZONE_ID");

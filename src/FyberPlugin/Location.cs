@@ -12,7 +12,7 @@ namespace FyberPlugin
         public double Long { get; set; }
 
         /// <summary>
-        /// Lattitude
+        /// Latitude
         /// </summary>
         public double Lat { get; set; }
     }
