@@ -278,9 +278,8 @@ public class BallManager : MonoBehaviour
 
                 var columns = 5;
 
-                // heightAllBalls here only feeds the texture rescale; CreateStartBalls recomputes
-                // the layout itself.
-
+                // widthAllBalls and heightAllBalls here only feed the texture rescale;
+                // CreateStartBalls recomputes the layout itself.
                 widthAllBalls = Screen.height / rows *0.9f * columns;
                float heightAllBalls = Screen.height / rows * 0.9f * rows;
                 var deltaW = widthAllBalls / bg.width;
